@@ -1,0 +1,6 @@
+using UnityEngine;
+
+/// <summary>The player's car.</summary>
+public class PlayerController : MonoBehaviour
+{
+}
