@@ -33,14 +33,45 @@ public class GUIController : MonoBehaviour
         instance = this;
     }
 
-    public bool IsPanelIni() { return panelIni.activeSelf; }
-    public bool IsPanelSaveMe() { return panelSaveMe.activeSelf; }
-    public bool IsPanelPause() { return panelPause.activeSelf; }
-    public bool IsPanelNews() { return panelNews.activeSelf; }
-    public bool IsPanelReward() { return panelReward.activeSelf; }
-    public bool IsPanelRateMe() { return panelRateMe.activeSelf; }
-    public bool IsPanelConsumibles() { return panelConsumibles.activeSelf; }
-    public bool IsResuming() { return panelResuming.activeSelf; }
+    public bool IsPanelIni()
+    {
+        return panelIni.activeSelf;
+    }
+
+    public bool IsPanelSaveMe()
+    {
+        return panelSaveMe.activeSelf;
+    }
+
+    public bool IsPanelPause()
+    {
+        return panelPause.activeSelf;
+    }
+
+    public bool IsPanelNews()
+    {
+        return panelNews.activeSelf;
+    }
+
+    public bool IsPanelReward()
+    {
+        return panelReward.activeSelf;
+    }
+
+    public bool IsPanelRateMe()
+    {
+        return panelRateMe.activeSelf;
+    }
+
+    public bool IsPanelConsumibles()
+    {
+        return panelConsumibles.activeSelf;
+    }
+
+    public bool IsResuming()
+    {
+        return panelResuming.activeSelf;
+    }
 
     public Dictionary<string, GameObject> GetSocialButtons()
     {

@@ -19,10 +19,25 @@ public class GameController : MonoBehaviour
         noAds = GameData.LoadNoAds();
     }
 
-    public PlayerController GetPlayerController() { return player; }
-    public float GetLeftLaneX() { return leftLaneX; }
-    public float GetRightLaneX() { return rightLaneX; }
-    public float GetSizeLaneX() { return sizeLaneX; }
+    public PlayerController GetPlayerController()
+    {
+        return player;
+    }
+
+    public float GetLeftLaneX()
+    {
+        return leftLaneX;
+    }
+
+    public float GetRightLaneX()
+    {
+        return rightLaneX;
+    }
+
+    public float GetSizeLaneX()
+    {
+        return sizeLaneX;
+    }
 
     public bool IsPlaying()
     {

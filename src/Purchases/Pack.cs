@@ -55,7 +55,7 @@ namespace Purchases
                 GameData.SavePackUnlocked(gameDataId, unlocked);
             }
             GameData.SaveToDisk();
-            PurchasesManager.Instance.InitPurchases();
+            PurchasesManager.Instance.InitPurchases(unlocked);
         }
     }
 }

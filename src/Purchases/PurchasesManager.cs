@@ -19,7 +19,7 @@ namespace Purchases
                 if (instance == null)
                 {
                     instance = Resources.Load<PurchasesManager>("PurchasesManager");
-                    instance.InitPurchases();
+                    instance.InitPurchases(false);
                 }
                 return instance;
             }
@@ -31,16 +31,25 @@ namespace Purchases
         public Pack[] CoinPacks { get { return coinPacks; } }
         public Pack[] BuckPacks { get { return buckPacks; } }
 
-        /// <summary>Reads every vehicle's and character's state from GameData again.</summary>
-        public void InitPurchases()
+        /// <summary>
+        /// Reads the vehicles' and characters' state from GameData again: all of them, or only the locked
+        /// ones, so that an unlock kept only in memory (a restored purchase) is not lost.
+        /// </summary>
+        public void InitPurchases(bool lockedOnly)
         {
             for (int i = 0; i < vehicles.Length; i++)
             {
-                vehicles[i].Init(i);
+                if (!lockedOnly || !vehicles[i].IsUnlocked)
+                {
+                    vehicles[i].Init(i);
+                }
             }
             for (int i = 0; i < characters.Length; i++)
             {
-                characters[i].Init(i);
+                if (!lockedOnly || !characters[i].IsUnlocked)
+                {
+                    characters[i].Init(i);
+                }
             }
         }
 
