@@ -53,9 +53,9 @@ namespace Purchases
             if (!string.IsNullOrEmpty(gameDataId))
             {
                 GameData.SavePackUnlocked(gameDataId, unlocked);
+                PurchasesManager.Instance.InitPurchases(unlocked);
             }
             GameData.SaveToDisk();
-            PurchasesManager.Instance.InitPurchases(unlocked);
         }
     }
 }
