@@ -37,7 +37,7 @@ public static class Scene
             "freeBoxButton", Make("FreeBoxButton", mainMenu, true));
         foreach (string network in new[] { "Facebook", "Twitter", "GooglePlus", "Weibo" })
         {
-            GameObject button = Make(network + "Button", mainMenu, true);
+            GameObject button = Make(network + "Button", mainMenu, false);
             button.AddComponent<UISprite>();
             string field = char.ToLower(network[0]) + network.Substring(1);
             Set(guiController, field + "Button", button, field + "RewardLabel", Label(network + "Reward", button, ""));

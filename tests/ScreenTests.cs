@@ -143,12 +143,13 @@ public class ScreenTests
     }
 
     [Fact]
-    public void OnAndroidTheWeiboButtonIsHiddenAndTheOthersLeftAsTheSceneHasThem()
+    public void OnAndroidNoSocialButtonShows()
     {
         Start();
-        Assert.False(Find("WeiboButton").activeSelf);
-        Assert.True(Find("FacebookButton").activeSelf);
-        Assert.True(Find("GooglePlusButton").activeSelf);
+        foreach (string network in new[] { "Facebook", "Twitter", "GooglePlus", "Weibo" })
+        {
+            Assert.False(Find(network + "Button").activeSelf);
+        }
         Assert.Equal("", Text("FacebookReward"));
     }
 
@@ -182,6 +183,11 @@ public class ScreenTests
         {
             Assert.Same(google.transform, Find("FacebookButton").GetComponent<UISprite>().topAnchor.target);
         }
+
+        Find("SocialReward").GetComponent<SocialRewardController>().OnClickWeiboButton();
+        Start(keepData: true);
+        Assert.False(Find("WeiboButton").activeSelf);
+        Assert.True(Find("GooglePlusButton").activeSelf);
     }
 
     [Fact]
