@@ -377,6 +377,13 @@ public class AppEventHandler : MonoBehaviour, MobusiMediationDelegate
 
     }
 
+    private void OnDestroy()
+    {
+        Bridge.OnGameCenterAuth -= OnGameCenterAuth;
+        Bridge.OnScoreLoaded -= OnScoreLoaded;
+        Bridge.OnPlayerDisconnected -= OnPlayerDisconnected;
+    }
+
     void OnApplicationPause(bool paused)
     {
         if (paused)
@@ -393,7 +400,7 @@ public class AppEventHandler : MonoBehaviour, MobusiMediationDelegate
                     Bridge.ScheduleNotification(NotificationsTime[i], NotificationsText[i], true, 1);
                 }
 
-                if (!ShopCharacter.Instance.IsFreeBoxAvailable())
+                if (ShopCharacter.Instance != null && !ShopCharacter.Instance.IsFreeBoxAvailable())
                 {
                     int timeLeftToNextBox = (int)new TimeSpan(ShopCharacter.Instance.GetNextFreeBoxTime().Ticks - DateTime.UtcNow.Ticks).TotalSeconds;
                     int timeLeftToResetBoxes = (int)new TimeSpan(ShopCharacter.Instance.GetNextFreeBoxResetTime().Ticks - DateTime.UtcNow.Ticks).TotalSeconds;
@@ -535,7 +542,11 @@ void Update() {
 
     public void OnGameCenterAuth(bool resultIsSucceeded)
     {
-        GameData.SavePlayerConnected(true);
+        GameData.SavePlayerConnected(resultIsSucceeded);
+        if (!resultIsSucceeded)
+        {
+            return;
+        }
         if (GameData.LoadShowingLeaderboard())
         {
             GameData.SaveShowingLeaderboard(false);
@@ -669,10 +680,10 @@ void Update() {
                         ShopCharacter.Instance.buying = false;
                     }
                 }
-            }
-            if (GUIController.Instance != null)
-            {
-                GUIController.Instance.ShowBanner();
+                if (GUIController.Instance != null)
+                {
+                    GUIController.Instance.ShowBanner();
+                }
             }
 
         }

@@ -41,8 +41,8 @@ public class SocialRewardController : MonoBehaviour {
 				if (socialNetworkName != "Weibo") {
 
                     Debug.Log(socialNetworkName);
-					// Outside Android, GooglePlus is hidden and each other network gets its label
-					// and visibility from initGuiFor.
+					// Outside Android, GooglePlus is hidden; every other network, and GooglePlus on
+					// Android, gets its label and visibility from initGuiFor.
 					if (Application.platform != RuntimePlatform.Android) {
 						if(socialNetworkName == "GooglePlus")
 						{
@@ -54,12 +54,19 @@ public class SocialRewardController : MonoBehaviour {
 							initGuiFor (socialNetworkName);
 						}
 					} 
+					else {
+						initGuiFor (socialNetworkName);
+					}
 				}
 			}
 		} 
 		else {
 			SetChineseButtons();
 		}
+    }
+
+    void OnDestroy() {
+        AlleTro.Bridge.OnPackageInstalled -= checkPackageInstalled;
     }
 
 	private bool CheckIfChinese(){

@@ -160,6 +160,9 @@ public class AppTests
         Start();
         GameData.SaveHighScore(150000);
         GameData.SaveShowingLeaderboard(true);
+        Store("OnGameCenterAuth", false);
+        Assert.False(GameData.LoadPlayerConnected());
+        Assert.Equal(0, Calls("loadCurrentPlayerScore"));
         AppEventHandler.Instance.OnGameCenterAuth(true);
         Assert.Equal(new[] { "UnlockAchievement achievement_slow_robber", "UnlockAchievement achievement_regular_robber", "UnlockAchievement achievement_fast_robber" },
             Bridge.Calls.Where(c => c.StartsWith("UnlockAchievement")));

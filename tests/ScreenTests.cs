@@ -142,26 +142,17 @@ public class ScreenTests
         Assert.Equal(8, GameData.LoadStock("Impulses"));
     }
 
-    [Fact]
-    public void OnAndroidNoSocialButtonShows()
+    [Theory]
+    [InlineData(RuntimePlatform.Android, true)]
+    [InlineData(RuntimePlatform.IPhonePlayer, false)]
+    public void TheRewardsAreLabelledClaimedOnesHiddenAndGooglePlusShownOnAndroidOnly(RuntimePlatform platform, bool googlePlus)
     {
-        Start();
-        foreach (string network in new[] { "Facebook", "Twitter", "GooglePlus", "Weibo" })
-        {
-            Assert.False(Find(network + "Button").activeSelf);
-        }
-        Assert.Equal("", Text("FacebookReward"));
-    }
-
-    [Fact]
-    public void ElsewhereTheRewardsAreLabelledAndClaimedOnesHidden()
-    {
-        Start(RuntimePlatform.IPhonePlayer, () => GameData.SocialNetworkRewardClaimed("Twitter", true));
+        Start(platform, () => GameData.SocialNetworkRewardClaimed("Twitter", true));
         Assert.Equal("200", Text("FacebookReward"));
         Assert.True(Find("FacebookButton").activeSelf);
         Assert.False(Find("TwitterButton").activeSelf);
         Assert.Equal("", Text("TwitterReward"));
-        Assert.False(Find("GooglePlusButton").activeSelf);
+        Assert.Equal(googlePlus, Find("GooglePlusButton").activeSelf);
         Assert.False(Find("WeiboButton").activeSelf);
     }
 
