@@ -58,15 +58,15 @@ public class ShopBoostBannerController : MonoBehaviour
     {
         // The same expiry check picks the product in OnStarterPackClicked, so the price shown
         // belongs to the product that gets bought. Change both together.
-        starterPackPrice.text = AlleTro.Bridge.getProductLocalizedPrice(starterLimitedOfferController.OfferHasExpired() ? "com.lc.cop.car.chase.robber.racing.starterpack" : "com.lc.cop.car.chase.robber.racing.starterpackoffer");
-        boostPackPrice.text = AlleTro.Bridge.getProductLocalizedPrice("com.lc.cop.car.chase.robber.racing.boostpack");
+        starterPackPrice.text = AlleTro.Bridge.getProductLocalizedPrice(starterLimitedOfferController.OfferHasExpired() ? AppEventHandler.PackStarterShopId : AppEventHandler.PackStarterId);
+        boostPackPrice.text = AlleTro.Bridge.getProductLocalizedPrice(AppEventHandler.PackBoostId);
     }
 
     void setStarterPackAmounts()
     {
         // The contents always come from the regular starter pack id, even while the offer price is
         // shown.
-        Pack pack = PurchasesManager.Instance.GetPackWithId("com.lc.cop.car.chase.robber.racing.starterpack");
+        Pack pack = PurchasesManager.Instance.GetPackWithId(AppEventHandler.PackStarterShopId);
 
         // Each amount is shown as "X" followed by the number, for example 3 becomes "X3".
         starterPackImpulsesAmount.text= "X" + pack.ImpulsesAmount;
@@ -78,7 +78,7 @@ public class ShopBoostBannerController : MonoBehaviour
 
     void setBoostPackAmounts()
     {
-        Pack pack = PurchasesManager.Instance.GetPackWithId("com.lc.cop.car.chase.robber.racing.boostpack");
+        Pack pack = PurchasesManager.Instance.GetPackWithId(AppEventHandler.PackBoostId);
 
         boostPackImpulsesAmount.text = "X" + pack.ImpulsesAmount;
         boostPackShieldsAmount.text = "X" + pack.ShieldsAmount;
@@ -89,12 +89,12 @@ public class ShopBoostBannerController : MonoBehaviour
 
     public void OnStarterPackClicked()
     {        
-        buyPack(starterLimitedOfferController.OfferHasExpired() ? "com.lc.cop.car.chase.robber.racing.starterpack" : "com.lc.cop.car.chase.robber.racing.starterpackoffer");
+        buyPack(starterLimitedOfferController.OfferHasExpired() ? AppEventHandler.PackStarterShopId : AppEventHandler.PackStarterId);
     }
 
     public void OnBoostPackClicked()
     {
-        buyPack("com.lc.cop.car.chase.robber.racing.boostpack");
+        buyPack(AppEventHandler.PackBoostId);
     }
 
     void buyPack(string packId)
