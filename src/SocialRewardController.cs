@@ -292,9 +292,9 @@ public class SocialRewardController : MonoBehaviour {
 
     private void initSocialNetworkDictionary() {
         socialNetworkDictionary = new Dictionary<string, SocialNetworkInfo>();
-        socialNetworkDictionary.Add("Facebook",   new SocialNetworkInfo("https://www.facebook.com/ExampleStudio",           facebookPackageId,   "com.facebook.katana",      facebookPackageUrl));
-        socialNetworkDictionary.Add("Twitter",    new SocialNetworkInfo("https://twitter.com/examplestudio",                twitterPackageId,    "com.twitter.android",       "twitter://user?user_id=1000000000"));
-        socialNetworkDictionary.Add("GooglePlus", new SocialNetworkInfo("https://plus.google.com/+ExampleStudio/posts",     googlePlusPackageId, "com.google.android.apps.plus", "gplus://plus.google.com/+ExampleStudio/posts"));
+        socialNetworkDictionary.Add("Facebook",   new SocialNetworkInfo("https://www.facebook.com/ExampleStudio",           facebookPackageId,   facebookPackageId,   facebookPackageUrl));
+        socialNetworkDictionary.Add("Twitter",    new SocialNetworkInfo("https://twitter.com/examplestudio",                twitterPackageId,    twitterPackageId,    "twitter://user?user_id=1000000000"));
+        socialNetworkDictionary.Add("GooglePlus", new SocialNetworkInfo("https://plus.google.com/+ExampleStudio/posts",     googlePlusPackageId, googlePlusPackageId, "gplus://plus.google.com/+ExampleStudio/posts"));
         // Weibo has empty package values, so it gets no installed-app check.
         socialNetworkDictionary.Add("Weibo", new SocialNetworkInfo("http://www.weibo.com/p/1000000000000000/home?from=page_100505&mod=TAB&is_all=1#place", string.Empty, string.Empty, "http://www.weibo.com/p/1000000000000000/home?from=page_100505&mod=TAB&is_all=1#place"));
     }
