@@ -830,7 +830,7 @@ void Update() {
         {
             if (Missions.instance)
             {
-                Dialog billingError = Dialog.Create(Missions.instance.GetLanguageSource().GetTermTranslation("TEXTOS/TEXTO_42"), Missions.instance.GetLanguageSource().GetTermTranslation("TEXTOS/TEXTO_43"));
+                Dialog.Create(Missions.instance.GetLanguageSource().GetTermTranslation("TEXTOS/TEXTO_42"), Missions.instance.GetLanguageSource().GetTermTranslation("TEXTOS/TEXTO_43"));
             }
         }
     }
@@ -1011,7 +1011,7 @@ void Update() {
     public void OnError(string description, MobusiMediation.AdTypes type, string zoneId) {
         Debug.Log("MOBUSIMEDIATION-->" + zoneId + " OnError " + description + "Ad Type " + type);
         if (type == MobusiMediation.AdTypes.VIDEOREWARDED) {
-            Dialog noVideoDialog = Dialog.Create(Missions.instance.GetLanguageSource().GetTermTranslation("TEXTOS/TEXTO_27"), Missions.instance.GetLanguageSource().GetTermTranslation("TEXTOS/TEXTO_28"));
+            Dialog.Create(Missions.instance.GetLanguageSource().GetTermTranslation("TEXTOS/TEXTO_27"), Missions.instance.GetLanguageSource().GetTermTranslation("TEXTOS/TEXTO_28"));
         }
 
     }
@@ -1129,7 +1129,7 @@ void Update() {
         }
         else if (state.Equals("failed"))
         {
-            Dialog noVideoDialog = Dialog.Create(Missions.instance.GetLanguageSource().GetTermTranslation("TEXTOS/TEXTO_27"), Missions.instance.GetLanguageSource().GetTermTranslation("TEXTOS/TEXTO_28"));
+            Dialog.Create(Missions.instance.GetLanguageSource().GetTermTranslation("TEXTOS/TEXTO_27"), Missions.instance.GetLanguageSource().GetTermTranslation("TEXTOS/TEXTO_28"));
         }
         else if (state.Equals("incentivized_result_complete"))
         {
